@@ -1,0 +1,15 @@
+using System.Reflection;
+
+namespace solnerex.iap.store
+{
+	[System.Reflection.Obfuscation(Exclude = false, ApplyToMembers = true, StripAfterObfuscation = true)]
+	public enum IAPProductStatus
+	{
+		Definition,
+		PurchaseInProgress,
+		PurchaseSucceeded,
+		PurchaseCancelled,
+		PurchaseFailed,
+		ValidationFailed
+    }
+}

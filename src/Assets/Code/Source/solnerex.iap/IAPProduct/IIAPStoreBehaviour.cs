@@ -1,0 +1,14 @@
+using solnerex.core.commands;
+
+namespace solnerex.iap.store
+{
+    
+    public interface IIAPStoreBehaviour
+    {
+        string Client { get; }
+        string CommerceURL { get; }
+        string AnonymousClaimToken { get; }
+        IFailable Purchase(string id);
+
+    }
+}
