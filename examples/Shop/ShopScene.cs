@@ -35,10 +35,10 @@ public class ShopRow
 public class ShopScene : IDisposable
 {
 	public readonly CommerceService Commerce;
-	public readonly SessionProvider Session;
-	public readonly GoGIAPStoreBehaviour Store;
 	public readonly Dictionary<string, ShopRow> Rows = new Dictionary<string, ShopRow>();
-	private readonly GameObject shop = new GameObject("Shop");
+	public SessionProvider Session;
+	public GoGIAPStoreBehaviour Store;
+	private GameObject shop;
 
 	public ShopScene()
 	{
@@ -48,7 +48,13 @@ public class ShopScene : IDisposable
 		probe.Stop();
 		Commerce = new CommerceService(port);
 		ClaimUrlHelper.ClaimURLs[(string)Prefs.Environment] = Commerce.URL + "claims";
+	}
 
+	public IAPStoreModel Model => solnerex.core.Finder.TryFind<IAPStoreModel>();
+
+	// loads the scene and runs frames until the store is initialized, then shows a row per catalog product
+	public bool Start()
+	{
 		new GameObject("Platform").AddComponent<PlatformProvider>();
 		Session = new GameObject("Session").AddComponent<SessionProvider>();
 		var store = new GameObject("Store");
@@ -57,14 +63,9 @@ public class ShopScene : IDisposable
 		set(Store, "client", "shop");
 		set(Store, "commerceURL", Commerce.URL);
 		set(Store, "anonymousClaimToken", "shop-anonymous-claims");
+		shop = new GameObject("Shop");
 		shop.AddComponent<PrefabByFlavorLoader>();
-	}
 
-	public IAPStoreModel Model => solnerex.core.Finder.TryFind<IAPStoreModel>();
-
-	// runs frames until the store is initialized, then shows a row per catalog product
-	public bool Start()
-	{
 		if (!Frames.RunUntil(() => Store.Initialized)) return false;
 		foreach (var product in Store.Data.Values)
 		{
