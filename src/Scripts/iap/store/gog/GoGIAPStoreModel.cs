@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Gog;
-using solnerex.core.commands;
 
 namespace solnerex.iap.store
 {
