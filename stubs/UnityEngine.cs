@@ -70,6 +70,7 @@ namespace UnityEngine
 					behaviour.Send("OnDestroy");
 				}
 			}
+			if (obj is GameObject gameObject && obj) gameObject.transform.parent = null;
 			if (obj is not null) obj.destroyed = true;
 		}
 	}
@@ -163,6 +164,19 @@ namespace UnityEngine
 	public class MonoBehaviour : Component
 	{
 		internal static readonly List<MonoBehaviour> starting = new List<MonoBehaviour>();
+		private bool isEnabled = true;
+
+		// turning a behaviour off or on sends OnDisable or OnEnable; one that is off gets no Update
+		public bool enabled
+		{
+			get { return isEnabled; }
+			set
+			{
+				if (isEnabled == value) return;
+				isEnabled = value;
+				Send(value ? "OnEnable" : "OnDisable");
+			}
+		}
 
 		// Unity's messages go by name to the most derived method of that name, private ones too
 		internal void Send(string message)
@@ -266,7 +280,7 @@ namespace UnityEngine
 			var batch = MonoBehaviour.starting.ToList();
 			MonoBehaviour.starting.Clear();
 			foreach (var behaviour in batch.Where(b => b)) behaviour.Send("Start");
-			foreach (var behaviour in Object.live.OfType<MonoBehaviour>().ToList().Where(b => b)) behaviour.Send("Update");
+			foreach (var behaviour in Object.live.OfType<MonoBehaviour>().ToList().Where(b => b && b.enabled)) behaviour.Send("Update");
 			Coroutine.RunFrame();
 		}
 

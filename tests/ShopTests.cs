@@ -71,6 +71,11 @@ public class ShopTests : IDisposable
 		Assert.Equal(new[] { Soundtrack, Artbook, Founders }, scene.Store.Data.Keys);
 		Assert.Equal("Original Soundtrack | The game's music, 24 tracks. | $4.99 | button on | content soundtrack_cover", scene.Rows[Soundtrack].ToString());
 		Assert.Equal("Digital Artbook | Concept art and sketches. | 2,99 € | button on", scene.Rows[Artbook].ToString());
+
+		scene.Rows[Soundtrack].Renderer.enabled = false;
+		scene.Rows[Soundtrack].Renderer.enabled = true;
+		Frames.Run();
+		Assert.EndsWith("| content soundtrack_cover", scene.Rows[Soundtrack].ToString());
 	}
 
 	[Fact]

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -29,7 +30,7 @@ public class ShopRow
 
 	public override string ToString() =>
 		$"{Title.text} | {Description.text} | {Price.text} | button {(Button.interactable ? "on" : "off")}" +
-		(Content.childCount > 0 ? " | content " + Content.GetChild(0).gameObject.name : "");
+		(Content.childCount > 0 ? " | content " + string.Join(", ", Enumerable.Range(0, Content.childCount).Select(i => Content.GetChild(i).gameObject.name)) : "");
 }
 
 public class ShopScene : IDisposable

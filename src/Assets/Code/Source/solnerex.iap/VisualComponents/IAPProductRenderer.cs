@@ -77,6 +77,8 @@ namespace solnerex.iap.store
                var eventSceneReferenceLoader = this.GetComponentInParent<PrefabByFlavorLoader>();
                var flavors = new List<string>{Model.product.Image};
                var flavorContext = new PrefabFlavorContext(flavors);
+               if (content != null)
+                   Destroy(content);
                content = eventSceneReferenceLoader.GetAndInstantiatePrefab(flavorContext, contentAnchor.transform).gameObject;
            }
         }
