@@ -75,7 +75,7 @@ public class ShopTests : IDisposable
 		scene.Rows[Soundtrack].Renderer.enabled = false;
 		scene.Rows[Soundtrack].Renderer.enabled = true;
 		Frames.Run();
-		Assert.EndsWith("| content soundtrack_cover", scene.Rows[Soundtrack].ToString());
+		Assert.Equal("Original Soundtrack | The game's music, 24 tracks. | $4.99 | button on | content soundtrack_cover", scene.Rows[Soundtrack].ToString());
 	}
 
 	[Fact]
