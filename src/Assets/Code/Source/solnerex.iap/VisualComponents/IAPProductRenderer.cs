@@ -74,12 +74,12 @@ namespace solnerex.iap.store
            
            if (contentAnchor != null && !string.IsNullOrEmpty(Model.product.Image))
            {
-               var eventSceneReferenceLoader = this.GetComponentInParent<PrefabByFlavorLoader>();
+               var prefabLoader = this.GetComponentInParent<PrefabByFlavorLoader>();
                var flavors = new List<string>{Model.product.Image};
                var flavorContext = new PrefabFlavorContext(flavors);
                if (content != null)
                    Destroy(content);
-               content = eventSceneReferenceLoader.GetAndInstantiatePrefab(flavorContext, contentAnchor.transform).gameObject;
+               content = prefabLoader.GetAndInstantiatePrefab(flavorContext, contentAnchor.transform).gameObject;
            }
         }
 
